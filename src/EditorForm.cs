@@ -1408,6 +1408,7 @@ namespace PSEditor
 			Native.SetCurveLength(Native.GetCurve(emitter, GAME.EmitterAttr.PSEMITTERATTR_TWIRL_SPEED), lifeSpan);
 			Native.SetCurveLength(Native.GetCurve(emitter, GAME.EmitterAttr.PSEMITTERATTR_VELOCITY_STRETCH), lifeSpan);
 			Native.SetCurveLength(Native.GetCurve(emitter, GAME.EmitterAttr.PSEMITTERATTR_GRAVITY), lifeSpan);
+			Native.SetCurveLength(Native.GetCurve(emitter, GAME.EmitterAttr.PSEMITTERATTR_FRICTION), lifeSpan);
 			Native.SetCurveLength(Native.GetCurve(emitter, GAME.EmitterAttr.PSEMITTERATTR_PARTICLE_ALPHA), lifeSpan);
 			Native.SetCurveLength(Native.GetCurve(emitter, GAME.EmitterAttr.PSEMITTERATTR_PARTICLE_RED_COLOR), lifeSpan);
 			Native.SetCurveLength(Native.GetCurve(emitter, GAME.EmitterAttr.PSEMITTERATTR_PARTICLE_BLUE_COLOR), lifeSpan);
@@ -1455,7 +1456,7 @@ namespace PSEditor
 			Native.SetEmitterOption(effectData, selectedEmitterItem.Index, 3, checkBox1.Checked);
 		}
 
-		public Brush GetBrush(GAME.PSColor c)
+		public static Brush GetBrush(GAME.PSColor c)
 		{
 			Brush result;
 			switch (c)
@@ -1556,6 +1557,7 @@ namespace PSEditor
 		private unsafe void dropDecalClearButton_Click(object sender, EventArgs e)
 		{
 			Native.ClearDropDecal(backend);
+			dropDecalLabel.Text = "[No Drop Decal]";
 		}
 
 		private unsafe void lightColorButton_Click(object sender, EventArgs e)

@@ -1,0 +1,163 @@
+using System;
+using System.Windows.Forms;
+
+namespace PSEditor
+{
+	public partial class EditorForm
+	{
+		public unsafe EditorForm()
+		{
+			InitializeComponent();
+			saveEffectDialog = new SaveFileDialog();
+			// Effects are saved relative to the folder the editor starts in.
+			sourceDirectory = Environment.CurrentDirectory;
+			sourceFileSystem = Native.CreateFileSystem(sourceDirectory);
+			renderWindow = Native.CreateHwndWindow(renderBox.Handle);
+			Native.CreateGraphicsEngine(renderWindow, (uint)renderBox.Width, (uint)renderBox.Height);
+			effectData = Native.CreateEffectData();
+			effect = Native.CreateEffect(effectData);
+			backend = Native.CreateBackend(effect);
+			currentFile = std.NativeString.Construct(Native.@new(24U));
+			// No emitter is selected yet.
+			DisableButtons(true);
+			timer1.Start();
+		}
+
+		private unsafe void ReleaseResources()
+		{
+			timer1.Stop();
+			std.NativeString.Destroy(currentFile);
+			Native.DestroyBackend(backend);
+			Native.Destroy(effect);
+			Native.DestroyEffectData(effectData);
+			Native.DestroyGraphicsEngine();
+			Native.delete(renderWindow, (uint)sizeof(GAME.HwndWindow));
+			Native.Destroy(sourceFileSystem);
+		}
+
+		private unsafe void SaveAs()
+		{
+			if (saveEffectDialog.ShowDialog() == DialogResult.OK)
+			{
+				std.NativeString.Assign(currentFile, saveEffectDialog.FileName);
+				Save();
+			}
+		}
+
+		private unsafe void timer1_Tick_1(object sender, EventArgs e)
+		{
+			Native.RenderFrame(backend);
+			numParticlesLabel.Text = Native.GetParticleCount(effect).ToString();
+			maxParticlesLabel.Text = Native.GetMaxParticleCount(effect).ToString();
+		}
+
+		private unsafe void emitterList_SelectedIndexChanged(object sender, EventArgs e)
+		{
+			if (emitterList.SelectedItems.Count == 0)
+			{
+				selectedEmitterItem = null;
+				DisableButtons(true);
+				return;
+			}
+			selectedEmitterItem = emitterList.SelectedItems[0];
+			DisableButtons(false);
+			// Each control is set to the emitter's own value, so the handlers it fires write back
+			// what the emitter already holds.
+			var emitter = Native.GetEmitterData(effectData, selectedEmitterItem.Index);
+			emitterNameBox.Text = selectedEmitterItem.Text;
+			emitterTypeBox.SelectedIndex = Native.GetEmitterInt(emitter, 0);
+			FPSUpDown.Value = Native.GetEmitterInt(emitter, 1);
+			emitterLifeSpanUpDown.Value = (decimal)Native.GetCurveLength(Native.GetCurve(emitter, GAME.EmitterAttr.PSEMITTERATTR_EMIT_RATE));
+			particleLifeSpanUpDown.Value = (decimal)Native.GetEmitterFloat(emitter, 0);
+			initialXRotUpDown.Value = (decimal)Native.GetEmitterFloat(emitter, 1);
+			initialYRotUpDown.Value = (decimal)Native.GetEmitterFloat(emitter, 2);
+			initialZRotUpDown.Value = (decimal)Native.GetEmitterFloat(emitter, 3);
+			loopingBox.Checked = Native.GetEmitterLooping(emitter);
+			renderCheckBox.Checked = Native.GetRenderEnabled(emitter);
+			emitLocallyBox.Checked = Native.GetEmitterFlag(emitter, 1);
+			motionOrientBox.Checked = Native.GetEmitterFlag(emitter, 2);
+			checkBox1.Checked = Native.GetEmitterFlag(emitter, 3);
+			randomOrientationBox.Checked = Native.GetEmitterFlag(emitter, 4);
+			flattenMotionBox.Checked = Native.GetEmitterFlag(emitter, 5);
+			lightEnabledCheckBox.Checked = Native.GetEmitterFlag(emitter, 6);
+			lightShadowsCheckBox.Checked = Native.GetEmitterFlag(emitter, 7);
+			offDuringDayCheckbox.Checked = Native.GetEmitterFlag(emitter, 8);
+			orientVerticallyBox.Checked = Native.GetEmitterFlag(emitter, 10);
+			lightSimpleCheckBox.Checked = Native.GetEmitterFlag(emitter, 11);
+			lightImportantCheckbox.Checked = Native.GetEmitterFlag(emitter, 13);
+			textureLabel.Text = Native.GetEmitterTexture(emitter) ?? "[No Texture]";
+		}
+
+		private unsafe void emitterNameBox_TextChanged(object sender, EventArgs e)
+		{
+			selectedEmitterItem.Text = emitterNameBox.Text;
+			Native.SetEmitterName(Native.GetEmitterData(effectData, selectedEmitterItem.Index), emitterNameBox.Text);
+		}
+
+		private unsafe void texturePickButton_Click(object sender, EventArgs e)
+		{
+			using (var dialog = new OpenFileDialog { InitialDirectory = sourceDirectory })
+			{
+				if (dialog.ShowDialog() == DialogResult.OK)
+				{
+					Native.SetEmitterTexture(Native.GetEmitterData(effectData, selectedEmitterItem.Index), dialog.FileName);
+					textureLabel.Text = dialog.FileName;
+				}
+			}
+		}
+
+		private unsafe void shaderPickButton_Click(object sender, EventArgs e)
+		{
+			using (var dialog = new OpenFileDialog { InitialDirectory = sourceDirectory })
+			{
+				if (dialog.ShowDialog() == DialogResult.OK)
+				{
+					Native.SetShader(effectData, dialog.FileName);
+					shaderLabel.Text = dialog.FileName;
+				}
+			}
+		}
+
+		private unsafe void dropDecalPickButton_Click(object sender, EventArgs e)
+		{
+			using (var dialog = new OpenFileDialog { InitialDirectory = sourceDirectory })
+			{
+				if (dialog.ShowDialog() == DialogResult.OK)
+				{
+					Native.SetDropDecal(backend, dialog.FileName);
+					dropDecalLabel.Text = dialog.FileName;
+				}
+			}
+		}
+
+		private unsafe void menuItem2_Click(object sender, EventArgs e)
+		{
+			using (var dialog = new OpenFileDialog())
+			{
+				if (dialog.ShowDialog() == DialogResult.OK)
+				{
+					Native.InsertEntity(backend, dialog.FileName);
+				}
+			}
+		}
+
+		private unsafe void menuItem3_Click(object sender, EventArgs e)
+		{
+			if (colorDialog1.ShowDialog() == DialogResult.OK)
+			{
+				Native.SetBackgroundColor(backend, colorDialog1.Color);
+			}
+		}
+
+		private unsafe void menuItem5_Click(object sender, EventArgs e)
+		{
+			using (var dialog = new OpenFileDialog())
+			{
+				if (dialog.ShowDialog() == DialogResult.OK)
+				{
+					Native.SetBackgroundImage(backend, dialog.FileName);
+				}
+			}
+		}
+	}
+}
