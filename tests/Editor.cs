@@ -1,0 +1,125 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Reflection;
+using System.Reflection.Emit;
+using System.Runtime.InteropServices;
+using System.Windows.Forms;
+using PSEditor;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace PSEditor.Tests
+{
+	// The editor as the program starts it, in a folder of its own, and reflection into its private parts.
+	public sealed unsafe class Editor : IDisposable
+	{
+		private const BindingFlags Private = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
+
+		public readonly string Folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+
+		public readonly MainForm Main;
+
+		public readonly EditorForm Form;
+
+		public Editor()
+		{
+			Directory.CreateDirectory(Folder);
+			Environment.CurrentDirectory = Folder;
+			Main = new MainForm();
+			Main.Show();
+			Form = (EditorForm)Main.MdiChildren[0];
+		}
+
+		public void Dispose()
+		{
+			Main.Dispose();
+			Directory.Delete(Folder, true);
+		}
+
+		public static object Get(object target, string name)
+		{
+			return target.GetType().GetField(name, Private).GetValue(target);
+		}
+
+		public T Control<T>(string name)
+		{
+			return (T)Get(Form, name);
+		}
+
+		public static object Call(object target, string name, params object[] args)
+		{
+			return target.GetType().GetMethod(name, Private).Invoke(target, args);
+		}
+
+		public void Click(string handler)
+		{
+			Call(Form, handler, Form, EventArgs.Empty);
+		}
+
+		// Mono's reflection gives no pointer field's value, so the field is read by a method of its own.
+		public void* Pointer(string name)
+		{
+			var method = new DynamicMethod(name, typeof(IntPtr), new[] { typeof(EditorForm) }, typeof(EditorForm), true);
+			var il = method.GetILGenerator();
+			il.Emit(OpCodes.Ldarg_0);
+			il.Emit(OpCodes.Ldfld, typeof(EditorForm).GetField(name, Private));
+			il.Emit(OpCodes.Conv_I);
+			il.Emit(OpCodes.Ret);
+			return (void*)(IntPtr)method.Invoke(null, new object[] { Form });
+		}
+
+		public GAME.EffectData* Data
+		{
+			get { return (GAME.EffectData*)Pointer("effectData"); }
+		}
+
+		public PSBackend* Backend
+		{
+			get { return (PSBackend*)Pointer("backend"); }
+		}
+
+		public GAME.EffectState Effect
+		{
+			get { return (GAME.EffectState)GCHandle.FromIntPtr(((GAME.Effect*)Pointer("effect"))->handle).Target; }
+		}
+
+		public GAME.EmitterData* Emitter(int index)
+		{
+			return Native.GetEmitterData(Data, index);
+		}
+
+		public GAME.Curve* Curve(int index, GAME.EmitterAttr attr)
+		{
+			return Native.GetCurve(Emitter(index), attr);
+		}
+
+		// Creates an emitter and selects its row.
+		public void CreateAndSelect()
+		{
+			Click("createButton_Click_1");
+			var list = Control<ListView>("emitterList");
+			list.Items[list.Items.Count - 1].Selected = true;
+		}
+
+		// One tick of timer1, the given seconds after the last frame.
+		public void Tick(double seconds)
+		{
+			Backend->lastFrame -= (long)(seconds * Stopwatch.Frequency);
+			Click("timer1_Tick_1");
+		}
+
+		public int NumParticles
+		{
+			get { return int.Parse(Control<System.Windows.Forms.Label>("numParticlesLabel").Text); }
+		}
+
+		public string SaveTo(string path)
+		{
+			std.NativeString.Assign((std.NativeString*)Pointer("currentFile"), path);
+			Form.Save();
+			return File.ReadAllText(Path.Combine(Folder, path));
+		}
+	}
+}
