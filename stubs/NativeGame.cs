@@ -430,34 +430,39 @@ public static unsafe partial class Native
 		RestartEffect(effect);
 	}
 
-	// Advances the effect: each emitter emits at its emit-rate curve's value over its life, starting
-	// over when looping, and each particle lives for the emitter's particle life span.
+	// Advances the effect in steps of at most a twentieth of a second: each emitter emits at its
+	// emit-rate curve's value over its life, starting over when looping, and each particle lives for
+	// the emitter's particle life span.
 	public static void UpdateEffect(Effect* effect, float seconds)
 	{
 		var state = State<EffectState>(effect);
-		state.Time += seconds;
-		state.Count = 0;
-		foreach (var running in state.Emitters)
+		for (var left = (double)seconds; left > 0.0; left -= 0.05)
 		{
-			var emitter = State<EmitterState>(running.Data);
-			var rate = emitter.Curves[(int)EmitterAttr.PSEMITTERATTR_EMIT_RATE];
-			var life = GetCurveLength(rate);
-			var time = emitter.Looping ? state.Time % life : state.Time;
-			if (time < life)
+			var step = Math.Min(left, 0.05);
+			state.Time += step;
+			state.Count = 0;
+			foreach (var running in state.Emitters)
 			{
-				running.Pending += GetCurveValue(rate, (float)time) * seconds;
+				var emitter = State<EmitterState>(running.Data);
+				var rate = emitter.Curves[(int)EmitterAttr.PSEMITTERATTR_EMIT_RATE];
+				var life = GetCurveLength(rate);
+				var time = emitter.Looping ? state.Time % life : state.Time;
+				if (time <= life)
+				{
+					running.Pending += GetCurveValue(rate, (float)time) * step;
+				}
+				for (; running.Pending >= 1.0; running.Pending -= 1.0)
+				{
+					running.Births.Enqueue(state.Time);
+				}
+				while (running.Births.Count > 0 && running.Births.Peek() + emitter.Floats[0] <= state.Time)
+				{
+					running.Births.Dequeue();
+				}
+				state.Count += running.Births.Count;
 			}
-			for (; running.Pending >= 1.0; running.Pending -= 1.0)
-			{
-				running.Births.Enqueue(state.Time);
-			}
-			while (running.Births.Count > 0 && running.Births.Peek() + emitter.Floats[0] <= state.Time)
-			{
-				running.Births.Dequeue();
-			}
-			state.Count += running.Births.Count;
+			state.MaxCount = Math.Max(state.MaxCount, state.Count);
 		}
-		state.MaxCount = Math.Max(state.MaxCount, state.Count);
 	}
 
 	public static int GetParticleCount(Effect* effect)

@@ -5,6 +5,7 @@ using System.Reflection;
 using System.Reflection.Emit;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
+using Label = System.Windows.Forms.Label;
 using PSEditor;
 using Xunit;
 
@@ -50,12 +51,17 @@ namespace PSEditor.Tests
 
 		public static object Call(object target, string name, params object[] args)
 		{
-			return target.GetType().GetMethod(name, Private).Invoke(target, args);
+			return target.GetType().GetMethod(name, Private, null, Type.GetTypeArray(args), null).Invoke(target, args);
 		}
 
 		public void Click(string handler)
 		{
 			Call(Form, handler, Form, EventArgs.Empty);
+		}
+
+		public void Call(string handler, EventArgs e)
+		{
+			Call(Form, handler, Form, e);
 		}
 
 		// Mono's reflection gives no pointer field's value, so the field is read by a method of its own.
@@ -106,13 +112,13 @@ namespace PSEditor.Tests
 		// One tick of timer1, the given seconds after the last frame.
 		public void Tick(double seconds)
 		{
-			Backend->lastFrame -= (long)(seconds * Stopwatch.Frequency);
+			Backend->lastFrame = Stopwatch.GetTimestamp() - (long)(seconds * Stopwatch.Frequency);
 			Click("timer1_Tick_1");
 		}
 
 		public int NumParticles
 		{
-			get { return int.Parse(Control<System.Windows.Forms.Label>("numParticlesLabel").Text); }
+			get { return int.Parse(Control<Label>("numParticlesLabel").Text); }
 		}
 
 		public string SaveTo(string path)
@@ -120,6 +126,53 @@ namespace PSEditor.Tests
 			std.NativeString.Assign((std.NativeString*)Pointer("currentFile"), path);
 			Form.Save();
 			return File.ReadAllText(Path.Combine(Folder, path));
+		}
+	}
+}
+
+namespace PSEditor.Tests
+{
+	// The mouse on a curve window, at times and values of its graph.
+	public sealed class Mouse
+	{
+		private readonly CurveForm window;
+
+		public Mouse(CurveForm window)
+		{
+			this.window = window;
+		}
+
+		private MouseEventArgs At(MouseButtons button, float time, float value)
+		{
+			var x = (float)Editor.Call(window, "X", time);
+			var y = (float)Editor.Call(window, "Y", value);
+			return new MouseEventArgs(button, 1, (int)Math.Round(x), (int)Math.Round(y), 0);
+		}
+
+		public void Press(MouseButtons button, float time, float value)
+		{
+			Editor.Call(window, "OnMouseDown", At(button, time, value));
+		}
+
+		public void Drag(float time, float value)
+		{
+			Editor.Call(window, "OnMouseMove", At(MouseButtons.Left, time, value));
+			Editor.Call(window, "OnMouseUp", At(MouseButtons.Left, time, value));
+		}
+
+		// The window painted; the colour of its strip at time zero, at the top or the bottom.
+		public System.Drawing.Color StripColorAtStart(bool bottom)
+		{
+			var strip = (System.Drawing.Rectangle)window.GetType().GetProperty("StripBounds", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(window);
+			using (var bitmap = new System.Drawing.Bitmap(window.ClientSize.Width, window.ClientSize.Height))
+			{
+				using (var graphics = System.Drawing.Graphics.FromImage(bitmap))
+				{
+					Editor.Call(window, "OnPaint", new PaintEventArgs(graphics, window.ClientRectangle));
+				}
+				var pixel = bitmap.GetPixel(strip.Left + 1, bottom ? strip.Bottom - 2 : strip.Top + 2);
+				return System.Drawing.Color.FromArgb(pixel.R, pixel.G, pixel.B);
+			}
 		}
 	}
 }
