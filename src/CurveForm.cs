@@ -186,11 +186,6 @@ namespace PSEditor
 			return (int)Math.Max(0f, Math.Min(255f, value * 255f));
 		}
 
-		private unsafe GAME.Curve* AlphaChannel
-		{
-			get { return hasAlpha ? FindChannel(GAME.PSColor.PSCOLOR_GRAY) : null; }
-		}
-
 		// Sets the red, green and blue curves to the colour at this time: a point there takes the
 		// value, else a point is added.
 		private unsafe void SetColorAt(float time, Color color)
@@ -348,7 +343,7 @@ namespace PSEditor
 		private unsafe void PaintColorStrip(Graphics graphics)
 		{
 			var strip = StripBounds;
-			var alpha = AlphaChannel;
+			var alpha = hasAlpha ? FindChannel(GAME.PSColor.PSCOLOR_GRAY) : null;
 			var colorHeight = alpha != null ? strip.Height / 2 : strip.Height;
 			for (var x = strip.Left; x < strip.Right; x += 2)
 			{

@@ -94,50 +94,51 @@ namespace PSEditor
 			Native.SetEmitterName(Native.GetEmitterData(effectData, selectedEmitterItem.Index), emitterNameBox.Text);
 		}
 
+		// An open-file dialog starting in the folder given; the file chosen, or null on Cancel.
+		private static string PickFile(string directory)
+		{
+			using (var dialog = new OpenFileDialog { InitialDirectory = directory })
+			{
+				return dialog.ShowDialog() == DialogResult.OK ? dialog.FileName : null;
+			}
+		}
+
 		private unsafe void texturePickButton_Click(object sender, EventArgs e)
 		{
-			using (var dialog = new OpenFileDialog { InitialDirectory = sourceDirectory })
+			var path = PickFile(sourceDirectory);
+			if (path != null)
 			{
-				if (dialog.ShowDialog() == DialogResult.OK)
-				{
-					Native.SetEmitterTexture(Native.GetEmitterData(effectData, selectedEmitterItem.Index), dialog.FileName);
-					textureLabel.Text = dialog.FileName;
-				}
+				Native.SetEmitterTexture(Native.GetEmitterData(effectData, selectedEmitterItem.Index), path);
+				textureLabel.Text = path;
 			}
 		}
 
 		private unsafe void shaderPickButton_Click(object sender, EventArgs e)
 		{
-			using (var dialog = new OpenFileDialog { InitialDirectory = sourceDirectory })
+			var path = PickFile(sourceDirectory);
+			if (path != null)
 			{
-				if (dialog.ShowDialog() == DialogResult.OK)
-				{
-					Native.SetShader(effectData, dialog.FileName);
-					shaderLabel.Text = dialog.FileName;
-				}
+				Native.SetShader(effectData, path);
+				shaderLabel.Text = path;
 			}
 		}
 
 		private unsafe void dropDecalPickButton_Click(object sender, EventArgs e)
 		{
-			using (var dialog = new OpenFileDialog { InitialDirectory = sourceDirectory })
+			var path = PickFile(sourceDirectory);
+			if (path != null)
 			{
-				if (dialog.ShowDialog() == DialogResult.OK)
-				{
-					Native.SetDropDecal(backend, dialog.FileName);
-					dropDecalLabel.Text = dialog.FileName;
-				}
+				Native.SetDropDecal(backend, path);
+				dropDecalLabel.Text = path;
 			}
 		}
 
 		private unsafe void menuItem2_Click(object sender, EventArgs e)
 		{
-			using (var dialog = new OpenFileDialog())
+			var path = PickFile(null);
+			if (path != null)
 			{
-				if (dialog.ShowDialog() == DialogResult.OK)
-				{
-					Native.InsertEntity(backend, dialog.FileName);
-				}
+				Native.InsertEntity(backend, path);
 			}
 		}
 
@@ -151,12 +152,10 @@ namespace PSEditor
 
 		private unsafe void menuItem5_Click(object sender, EventArgs e)
 		{
-			using (var dialog = new OpenFileDialog())
+			var path = PickFile(null);
+			if (path != null)
 			{
-				if (dialog.ShowDialog() == DialogResult.OK)
-				{
-					Native.SetBackgroundImage(backend, dialog.FileName);
-				}
+				Native.SetBackgroundImage(backend, path);
 			}
 		}
 	}

@@ -63,7 +63,6 @@ namespace std
 
 public struct HINSTANCE__
 {
-	public int unused;
 }
 
 public static unsafe partial class Native
