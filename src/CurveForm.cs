@@ -57,6 +57,11 @@ namespace PSEditor
 			curves.Add((IntPtr)curve);
 		}
 
+		public unsafe bool ShowsCurve(GAME.Curve* curve)
+		{
+			return curves.Contains((IntPtr)curve);
+		}
+
 		public void SetNegativeGraph()
 		{
 			negativeGraph = true;

@@ -1346,6 +1346,19 @@ namespace PSEditor
 			var listViewItem = selectedEmitterItem;
 			if (listViewItem != null)
 			{
+				// The curve windows bound to this emitter are closed first, since its curves are
+				// freed with it.
+				var emitter = Native.GetEmitterData(effectData, listViewItem.Index);
+				for (var curveForm = cFormList; curveForm != null; curveForm = curveForm.next)
+				{
+					foreach (GAME.EmitterAttr attr in Enum.GetValues(typeof(GAME.EmitterAttr)))
+					{
+						if (curveForm.ShowsCurve(Native.GetCurve(emitter, attr)))
+						{
+							curveForm.Close();
+						}
+					}
+				}
 				// The data entry and the live emitter are removed at the same index, followed by
 				// the list row. The list row goes last, because removing it first would change
 				// selectedEmitterItem.Index before the two native calls read it.

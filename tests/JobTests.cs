@@ -106,16 +106,23 @@ namespace PSEditor.Tests
 		}
 
 		[Fact]
-		public void DeleteRemovesTheRowTheDataAndTheRunningEmitter()
+		public void DeleteRemovesTheRowTheDataTheRunningEmitterAndItsCurveWindows()
 		{
 			using (var editor = new Editor())
 			{
 				editor.CreateAndSelect();
+				editor.Click("particleSizeButton_Click");
+				var kept = (CurveForm)Editor.Get(editor.Form, "cFormList");
+				editor.CreateAndSelect();
+				editor.Click("particleSizeButton_Click");
+				var closed = (CurveForm)Editor.Get(editor.Form, "cFormList");
 				editor.Click("deleteEmittorButton_Click");
-				Assert.Empty(editor.Control<ListView>("emitterList").Items);
-				Assert.Equal(0, Native.GetEmitterCount(editor.Data));
-				Assert.Empty(editor.Effect.Emitters);
+				Assert.Single(editor.Control<ListView>("emitterList").Items);
+				Assert.Equal(1, Native.GetEmitterCount(editor.Data));
+				Assert.Single(editor.Effect.Emitters);
 				Assert.False(editor.Control<Button>("cloneButton").Enabled);
+				Assert.True(closed.IsDisposed);
+				Assert.False(kept.IsDisposed);
 			}
 		}
 
