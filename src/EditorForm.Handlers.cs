@@ -17,6 +17,7 @@ namespace PSEditor
 			effectData = Native.CreateEffectData();
 			effect = Native.CreateEffect(effectData);
 			backend = Native.CreateBackend(effect);
+			Native.ResizeViewport(backend, renderBox.Width, renderBox.Height);
 			currentFile = std.NativeString.Construct(Native.@new(24U));
 			// No emitter is selected yet.
 			DisableButtons(true);

@@ -7,9 +7,9 @@ using System.Text;
 
 namespace std
 {
-	// 24 bytes: the characters inline at offset 0 while they fit the 16-byte buffer with their
-	// terminator, else a pointer to them there; the length at 16; the capacity at 20, 16 or more only
-	// when the characters are on the heap.
+	// 24 bytes: the characters inline at offset 0 until a string outgrows the 16-byte buffer with its
+	// terminator, from then on a pointer to them there; the length at 16; the capacity at 20, 16 or
+	// more only when the characters are on the heap.
 	[StructLayout(LayoutKind.Explicit, Size = 24)]
 	public unsafe struct NativeString
 	{
@@ -38,10 +38,14 @@ namespace std
 		public static void Assign(NativeString* text, string value)
 		{
 			var bytes = Encoding.Default.GetBytes(value);
-			var chars = text->buffer;
+			var chars = text->capacity >= 16U ? text->heap : text->buffer;
 			text->size = (uint)bytes.Length;
-			if (bytes.Length >= 16)
+			if (bytes.Length > text->capacity)
 			{
+				if (text->capacity >= 16U)
+				{
+					Native.delete(text->heap, text->capacity + 1U);
+				}
 				text->capacity = (uint)bytes.Length;
 				text->heap = (sbyte*)Native.@new(text->capacity + 1U);
 				chars = text->heap;

@@ -309,10 +309,11 @@ namespace PSEditor.Tests
 				editor.Click("resetCameraButton_Click");
 				Assert.Equal(start.cameraYaw, backend->cameraYaw);
 				Assert.Equal(start.cameraDistance, backend->cameraDistance);
+				var graphics = Native.GetGraphicsEngine(*Native.GraphicsEngineHandle);
+				Assert.Equal(new[] { (int)graphics->width, (int)graphics->height }, new[] { start.viewportWidth, start.viewportHeight });
 				var renderBox = editor.Control<PictureBox>("renderBox");
 				renderBox.Size = new Size(321, 123);
 				editor.Click("OnResizeEnd");
-				var graphics = Native.GetGraphicsEngine(*Native.GraphicsEngineHandle);
 				Assert.Equal(new[] { 321U, 123U }, new[] { graphics->width, graphics->height });
 				Assert.Equal(new[] { 321, 123 }, new[] { backend->viewportWidth, backend->viewportHeight });
 			}
@@ -347,6 +348,8 @@ namespace PSEditor.Tests
 				Assert.Equal(24, saved.Split(new[] { "curve " }, StringSplitOptions.None).Length - 1);
 				var longPath = Path.Combine(editor.Folder, "a longer effect name.txt");
 				Assert.Equal(saved, editor.SaveTo(longPath));
+				// A short path after a long one.
+				Assert.Equal(saved, editor.SaveTo("b.txt"));
 			}
 		}
 
