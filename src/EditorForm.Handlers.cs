@@ -26,9 +26,15 @@ namespace PSEditor
 
 		private unsafe void ReleaseResources()
 		{
+			// Mono disposes the form a second time when a handler's exception ends the program.
+			if (backend == null)
+			{
+				return;
+			}
 			timer1.Stop();
 			std.NativeString.Destroy(currentFile);
 			Native.DestroyBackend(backend);
+			backend = null;
 			Native.Destroy(effect);
 			Native.DestroyEffectData(effectData);
 			Native.DestroyGraphicsEngine();
@@ -41,7 +47,16 @@ namespace PSEditor
 			if (saveEffectDialog.ShowDialog() == DialogResult.OK)
 			{
 				std.NativeString.Assign(currentFile, saveEffectDialog.FileName);
-				Save();
+				try
+				{
+					Save();
+				}
+				catch
+				{
+					// A path that can't be written is dropped, so the next save asks again.
+					std.NativeString.Assign(currentFile, string.Empty);
+					throw;
+				}
 			}
 		}
 

@@ -1,4 +1,6 @@
+using System;
 using System.Drawing;
+using System.IO;
 using System.Windows.Forms;
 
 namespace PSEditor
@@ -16,7 +18,18 @@ namespace PSEditor
 			ClientSize = new Size(1400, 760);
 			IsMdiContainer = true;
 			var saveItem = new MenuItem("Save");
-			saveItem.Click += (sender, e) => editor.Save();
+			saveItem.Click += (sender, e) =>
+			{
+				// A failed save is reported and the editor goes on, its effect kept.
+				try
+				{
+					editor.Save();
+				}
+				catch (Exception exception) when (exception is IOException || exception is UnauthorizedAccessException)
+				{
+					MessageBox.Show(exception.Message, Text);
+				}
+			};
 			Menu = new MainMenu(new[] { new MenuItem("File", new[] { saveItem }) });
 			editor = new EditorForm();
 			editor.MdiParent = this;

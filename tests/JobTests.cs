@@ -25,6 +25,9 @@ namespace PSEditor.Tests
 				editor.Control<Label>("numParticlesLabel").Text = "x";
 				editor.Tick(1.0);
 				Assert.Equal("0", editor.Control<Label>("numParticlesLabel").Text);
+				// Mono disposes the editor twice when a handler's exception ends the program.
+				editor.Form.Dispose();
+				editor.Form.Dispose();
 			}
 		}
 
