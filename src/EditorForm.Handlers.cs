@@ -21,7 +21,7 @@ namespace PSEditor
 			currentFile = std.NativeString.Construct(Native.@new(24U));
 			// No emitter is selected yet.
 			DisableButtons(true);
-			timer1.Start();
+			renderTimer.Start();
 		}
 
 		private unsafe void ReleaseResources()
@@ -31,7 +31,7 @@ namespace PSEditor
 			{
 				return;
 			}
-			timer1.Stop();
+			renderTimer.Stop();
 			std.NativeString.Destroy(currentFile);
 			Native.DestroyBackend(backend);
 			backend = null;
@@ -60,7 +60,7 @@ namespace PSEditor
 			}
 		}
 
-		private unsafe void timer1_Tick_1(object sender, EventArgs e)
+		private unsafe void renderTimer_Tick(object sender, EventArgs e)
 		{
 			Native.RenderFrame(backend);
 			numParticlesLabel.Text = Native.GetParticleCount(effect).ToString();
@@ -92,7 +92,7 @@ namespace PSEditor
 			renderCheckBox.Checked = Native.GetRenderEnabled(emitter);
 			emitLocallyBox.Checked = Native.GetEmitterFlag(emitter, 1);
 			motionOrientBox.Checked = Native.GetEmitterFlag(emitter, 2);
-			checkBox1.Checked = Native.GetEmitterFlag(emitter, 3);
+			implodeBox.Checked = Native.GetEmitterFlag(emitter, 3);
 			randomOrientationBox.Checked = Native.GetEmitterFlag(emitter, 4);
 			flattenMotionBox.Checked = Native.GetEmitterFlag(emitter, 5);
 			lightEnabledCheckBox.Checked = Native.GetEmitterFlag(emitter, 6);
@@ -149,7 +149,7 @@ namespace PSEditor
 			}
 		}
 
-		private unsafe void menuItem2_Click(object sender, EventArgs e)
+		private unsafe void insertEntityItem_Click(object sender, EventArgs e)
 		{
 			var path = PickFile(null);
 			if (path != null)
@@ -158,15 +158,15 @@ namespace PSEditor
 			}
 		}
 
-		private unsafe void menuItem3_Click(object sender, EventArgs e)
+		private unsafe void backgroundColorItem_Click(object sender, EventArgs e)
 		{
-			if (colorDialog1.ShowDialog() == DialogResult.OK)
+			if (backgroundColorDialog.ShowDialog() == DialogResult.OK)
 			{
-				Native.SetBackgroundColor(backend, colorDialog1.Color);
+				Native.SetBackgroundColor(backend, backgroundColorDialog.Color);
 			}
 		}
 
-		private unsafe void menuItem5_Click(object sender, EventArgs e)
+		private unsafe void insertBackgroundImageItem_Click(object sender, EventArgs e)
 		{
 			var path = PickFile(null);
 			if (path != null)

@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Runtime.ExceptionServices;
-using System.Runtime.InteropServices;
 using System.Windows.Forms;
 
 namespace PSEditor
@@ -70,7 +69,7 @@ namespace PSEditor
 			initialXRotUpDown = new NumericUpDown();
 			flattenMotionBox = new CheckBox();
 			label3 = new Label();
-			checkBox1 = new CheckBox();
+			implodeBox = new CheckBox();
 			textureLabel = new Label();
 			renderCheckBox = new CheckBox();
 			loopingBox = new CheckBox();
@@ -99,14 +98,14 @@ namespace PSEditor
 			groupBox3 = new GroupBox();
 			cloneButton = new Button();
 			mainMenu1 = new MainMenu(components);
-			menuItem1 = new MenuItem();
-			menuItem2 = new MenuItem();
+			optionsItem = new MenuItem();
+			insertEntityItem = new MenuItem();
 			removeEntityItem = new MenuItem();
-			menuItem3 = new MenuItem();
-			menuItem4 = new MenuItem();
-			menuItem5 = new MenuItem();
-			timer1 = new Timer(components);
-			colorDialog1 = new ColorDialog();
+			backgroundColorItem = new MenuItem();
+			reloadResourcesItem = new MenuItem();
+			insertBackgroundImageItem = new MenuItem();
+			renderTimer = new Timer(components);
+			backgroundColorDialog = new ColorDialog();
 			GlobalOptions = new GroupBox();
 			resetCameraButton = new Button();
 			maxParticlesLabel = new Label();
@@ -148,7 +147,7 @@ namespace PSEditor
 			createButton.Size = new Size(221, 28);
 			createButton.TabIndex = 17;
 			createButton.Text = "Create New";
-			createButton.Click += createButton_Click_1;
+			createButton.Click += createButton_Click;
 			emitterList.AutoArrange = false;
 			emitterList.FullRowSelect = true;
 			emitterList.GridLines = true;
@@ -300,7 +299,7 @@ namespace PSEditor
 			groupBox1.Controls.Add(initialXRotUpDown);
 			groupBox1.Controls.Add(flattenMotionBox);
 			groupBox1.Controls.Add(label3);
-			groupBox1.Controls.Add(checkBox1);
+			groupBox1.Controls.Add(implodeBox);
 			groupBox1.Controls.Add(textureLabel);
 			groupBox1.Controls.Add(renderCheckBox);
 			groupBox1.Controls.Add(loopingBox);
@@ -410,12 +409,12 @@ namespace PSEditor
 			label3.Size = new Size(135, 21);
 			label3.TabIndex = 53;
 			label3.Text = "Frames Per Second:";
-			checkBox1.Location = new Point(19, 231);
-			checkBox1.Name = "checkBox1";
-			checkBox1.Size = new Size(87, 27);
-			checkBox1.TabIndex = 50;
-			checkBox1.Text = "Implode";
-			checkBox1.CheckedChanged += checkBox1_CheckedChanged;
+			implodeBox.Location = new Point(19, 231);
+			implodeBox.Name = "implodeBox";
+			implodeBox.Size = new Size(87, 27);
+			implodeBox.TabIndex = 50;
+			implodeBox.Text = "Implode";
+			implodeBox.CheckedChanged += implodeBox_CheckedChanged;
 			textureLabel.Location = new Point(10, 78);
 			textureLabel.Name = "textureLabel";
 			textureLabel.Size = new Size(374, 19);
@@ -639,35 +638,35 @@ namespace PSEditor
 			cloneButton.Click += cloneButton_Click;
 			mainMenu1.MenuItems.AddRange(new MenuItem[]
 			{
-				menuItem1
+				optionsItem
 			});
-			menuItem1.Index = 0;
-			menuItem1.MenuItems.AddRange(new MenuItem[]
+			optionsItem.Index = 0;
+			optionsItem.MenuItems.AddRange(new MenuItem[]
 			{
-				menuItem2,
+				insertEntityItem,
 				removeEntityItem,
-				menuItem3,
-				menuItem4,
-				menuItem5
+				backgroundColorItem,
+				reloadResourcesItem,
+				insertBackgroundImageItem
 			});
-			menuItem1.Text = "Options";
-			menuItem2.Index = 0;
-			menuItem2.Text = "Insert Entity";
-			menuItem2.Click += menuItem2_Click;
+			optionsItem.Text = "Options";
+			insertEntityItem.Index = 0;
+			insertEntityItem.Text = "Insert Entity";
+			insertEntityItem.Click += insertEntityItem_Click;
 			removeEntityItem.Index = 1;
 			removeEntityItem.Text = "Remove Entity";
 			removeEntityItem.Click += removeEntityItem_Click;
-			menuItem3.Index = 2;
-			menuItem3.Text = "Background Color";
-			menuItem3.Click += menuItem3_Click;
-			menuItem4.Index = 3;
-			menuItem4.Text = "Reload Resources";
-			menuItem4.Click += menuItem4_Click;
-			menuItem5.Index = 4;
-			menuItem5.Text = "Insert Background Image";
-			menuItem5.Click += menuItem5_Click;
-			timer1.Interval = 25;
-			timer1.Tick += timer1_Tick_1;
+			backgroundColorItem.Index = 2;
+			backgroundColorItem.Text = "Background Color";
+			backgroundColorItem.Click += backgroundColorItem_Click;
+			reloadResourcesItem.Index = 3;
+			reloadResourcesItem.Text = "Reload Resources";
+			reloadResourcesItem.Click += reloadResourcesItem_Click;
+			insertBackgroundImageItem.Index = 4;
+			insertBackgroundImageItem.Text = "Insert Background Image";
+			insertBackgroundImageItem.Click += insertBackgroundImageItem_Click;
+			renderTimer.Interval = 25;
+			renderTimer.Tick += renderTimer_Tick;
 			GlobalOptions.Anchor = (AnchorStyles.Top | AnchorStyles.Right);
 			GlobalOptions.Controls.Add(resetCameraButton);
 			GlobalOptions.Controls.Add(maxParticlesLabel);
@@ -1033,56 +1032,55 @@ namespace PSEditor
 		}
 
 		/// <summary>
-		/// When v is true, this disables every control that edits the selected emitter or its
-		/// light, and when v is false it enables them. The name is inverted relative to the
-		/// argument: passing false turns the controls on.
+		/// When disable is true, this disables every control that edits the selected emitter or
+		/// its light, and when disable is false it enables them.
 		/// </summary>
-		private void DisableButtons([MarshalAs(UnmanagedType.U1)] bool v)
+		private void DisableButtons(bool disable)
 		{
-			lightShadowsCheckBox.Enabled = !v;
-			lightEnabledCheckBox.Enabled = !v;
-			offDuringDayCheckbox.Enabled = !v;
-			lightSimpleCheckBox.Enabled = !v;
-			lightColorButton.Enabled = !v;
-			lightRadiusButton.Enabled = !v;
-			lightImportantCheckbox.Enabled = !v;
-			frictionButton.Enabled = !v;
-			emitLocallyBox.Enabled = !v;
-			twirlSpeedButton.Enabled = !v;
-			velocityStretchButton.Enabled = !v;
-			emitterLifeSpanUpDown.Enabled = !v;
-			FPSUpDown.Enabled = !v;
-			motionOrientBox.Enabled = !v;
-			flattenMotionBox.Enabled = !v;
-			xRotButton.Enabled = !v;
-			yRotButton.Enabled = !v;
-			zRotButton.Enabled = !v;
-			texturePickButton.Enabled = !v;
-			emissionSpeedButton.Enabled = !v;
-			particleColorButton.Enabled = !v;
-			rotationSpeedButton.Enabled = !v;
-			emissionSpeedButton.Enabled = !v;
-			particleSizeButton.Enabled = !v;
-			deleteEmittorButton.Enabled = !v;
-			emitterNameBox.Enabled = !v;
-			forceButton.Enabled = !v;
-			gravityButton.Enabled = !v;
-			xOffsetButton.Enabled = !v;
-			yOffsetButton.Enabled = !v;
-			zOffsetButton.Enabled = !v;
-			emitterSizeButton.Enabled = !v;
-			emitterTypeBox.Enabled = !v;
-			cloneButton.Enabled = !v;
-			renderCheckBox.Enabled = !v;
-			angleButton.Enabled = !v;
-			particleLifeSpanUpDown.Enabled = !v;
-			loopingBox.Enabled = !v;
-			checkBox1.Enabled = !v;
-			randomOrientationBox.Enabled = !v;
-			orientVerticallyBox.Enabled = !v;
-			initialXRotUpDown.Enabled = !v;
-			initialYRotUpDown.Enabled = !v;
-			initialZRotUpDown.Enabled = !v;
+			lightShadowsCheckBox.Enabled = !disable;
+			lightEnabledCheckBox.Enabled = !disable;
+			offDuringDayCheckbox.Enabled = !disable;
+			lightSimpleCheckBox.Enabled = !disable;
+			lightColorButton.Enabled = !disable;
+			lightRadiusButton.Enabled = !disable;
+			lightImportantCheckbox.Enabled = !disable;
+			frictionButton.Enabled = !disable;
+			emitLocallyBox.Enabled = !disable;
+			twirlSpeedButton.Enabled = !disable;
+			velocityStretchButton.Enabled = !disable;
+			emitterLifeSpanUpDown.Enabled = !disable;
+			FPSUpDown.Enabled = !disable;
+			motionOrientBox.Enabled = !disable;
+			flattenMotionBox.Enabled = !disable;
+			xRotButton.Enabled = !disable;
+			yRotButton.Enabled = !disable;
+			zRotButton.Enabled = !disable;
+			texturePickButton.Enabled = !disable;
+			emissionSpeedButton.Enabled = !disable;
+			particleColorButton.Enabled = !disable;
+			rotationSpeedButton.Enabled = !disable;
+			emissionSpeedButton.Enabled = !disable;
+			particleSizeButton.Enabled = !disable;
+			deleteEmittorButton.Enabled = !disable;
+			emitterNameBox.Enabled = !disable;
+			forceButton.Enabled = !disable;
+			gravityButton.Enabled = !disable;
+			xOffsetButton.Enabled = !disable;
+			yOffsetButton.Enabled = !disable;
+			zOffsetButton.Enabled = !disable;
+			emitterSizeButton.Enabled = !disable;
+			emitterTypeBox.Enabled = !disable;
+			cloneButton.Enabled = !disable;
+			renderCheckBox.Enabled = !disable;
+			angleButton.Enabled = !disable;
+			particleLifeSpanUpDown.Enabled = !disable;
+			loopingBox.Enabled = !disable;
+			implodeBox.Enabled = !disable;
+			randomOrientationBox.Enabled = !disable;
+			orientVerticallyBox.Enabled = !disable;
+			initialXRotUpDown.Enabled = !disable;
+			initialYRotUpDown.Enabled = !disable;
+			initialZRotUpDown.Enabled = !disable;
 		}
 
 		private unsafe void gravityButton_Click(object sender, EventArgs e)
@@ -1305,7 +1303,7 @@ namespace PSEditor
 			Native.ReloadEffect(effect, effectData);
 		}
 
-		private unsafe void createButton_Click_1(object sender, EventArgs e)
+		private unsafe void createButton_Click(object sender, EventArgs e)
 		{
 			GAME.EmitterData* emitter;
 			// This uses the same 1572-byte allocate, construct and free-on-throw pattern as
@@ -1462,17 +1460,17 @@ namespace PSEditor
 			Native.ReloadEffect(effect, effectData);
 		}
 
-		private unsafe void checkBox1_CheckedChanged(object sender, EventArgs e)
+		private unsafe void implodeBox_CheckedChanged(object sender, EventArgs e)
 		{
 			// The "Implode" check box writes option 3 through the effect data and the selected
 			// index, not through the emitter pointer as the flag setters do.
-			Native.SetEmitterOption(effectData, selectedEmitterItem.Index, 3, checkBox1.Checked);
+			Native.SetEmitterOption(effectData, selectedEmitterItem.Index, 3, implodeBox.Checked);
 		}
 
-		public static Brush GetBrush(GAME.PSColor c)
+		public static Brush GetBrush(GAME.PSColor color)
 		{
 			Brush result;
-			switch (c)
+			switch (color)
 			{
 			case GAME.PSColor.PSCOLOR_WHITE:
 				result = new SolidBrush(Color.White);
@@ -1522,7 +1520,7 @@ namespace PSEditor
 			Native.SetSimulateFlight(backend, simFlightBox.Checked);
 		}
 
-		private unsafe void menuItem4_Click(object sender, EventArgs e)
+		private unsafe void reloadResourcesItem_Click(object sender, EventArgs e)
 		{
 			// The graphics engine is fetched without checking for a zero handle, unlike the resize
 			// handlers.
@@ -1654,9 +1652,9 @@ namespace PSEditor
 		}
 
 		[HandleProcessCorruptedStateExceptions]
-		protected override unsafe void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+		protected override void Dispose(bool disposing)
 		{
-			if (A_0)
+			if (disposing)
 			{
 				// ReleaseResources runs first, and base.Dispose(true) still runs even if it
 				// throws. The attribute lets corrupted-state exceptions from native code reach the
@@ -1782,15 +1780,13 @@ namespace PSEditor
 
 		private MainMenu mainMenu1;
 
-		private MenuItem menuItem1;
+		private MenuItem optionsItem;
 
-		private MenuItem menuItem2;
+		private MenuItem insertEntityItem;
 
-		private MenuItem menuItem3;
+		private MenuItem backgroundColorItem;
 
 		private Button velocityStretchButton;
-
-		private Timer timer1;
 
 		private EventHandler ev;
 
@@ -1806,7 +1802,7 @@ namespace PSEditor
 
 		private Button zRotButton;
 
-		private ColorDialog colorDialog1;
+		private ColorDialog backgroundColorDialog;
 
 		private NumericUpDown emitterLifeSpanUpDown;
 
@@ -1814,9 +1810,9 @@ namespace PSEditor
 
 		private GroupBox GlobalOptions;
 
-		private CheckBox checkBox1;
+		private CheckBox implodeBox;
 
-		private MenuItem menuItem4;
+		private MenuItem reloadResourcesItem;
 
 		private CheckBox pauseCheckBox;
 
@@ -1880,7 +1876,7 @@ namespace PSEditor
 
 		private CheckBox lightSimpleCheckBox;
 
-		private MenuItem menuItem5;
+		private MenuItem insertBackgroundImageItem;
 
 		private NotifyIcon notifyIcon2;
 

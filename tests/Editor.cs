@@ -104,16 +104,16 @@ namespace PSEditor.Tests
 		// Creates an emitter and selects its row.
 		public void CreateAndSelect()
 		{
-			Click("createButton_Click_1");
+			Click("createButton_Click");
 			var list = Control<ListView>("emitterList");
 			list.Items[list.Items.Count - 1].Selected = true;
 		}
 
-		// One tick of timer1, the given seconds after the last frame.
+		// One tick of renderTimer, the given seconds after the last frame.
 		public void Tick(double seconds)
 		{
 			Backend->lastFrame = Stopwatch.GetTimestamp() - (long)(seconds * Stopwatch.Frequency);
-			Click("timer1_Tick_1");
+			Click("renderTimer_Tick");
 		}
 
 		public int NumParticles

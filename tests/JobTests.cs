@@ -20,7 +20,7 @@ namespace PSEditor.Tests
 				Assert.Same(editor.Main, editor.Form.MdiParent);
 				Assert.Equal(0, Native.GetEmitterCount(editor.Data));
 				Assert.False(editor.Control<Button>("particleSizeButton").Enabled);
-				Assert.True(editor.Control<Timer>("timer1").Enabled);
+				Assert.True(editor.Control<Timer>("renderTimer").Enabled);
 				Assert.NotEqual(0U, *Native.GraphicsEngineHandle);
 				editor.Control<Label>("numParticlesLabel").Text = "x";
 				editor.Tick(1.0);
@@ -36,7 +36,7 @@ namespace PSEditor.Tests
 		{
 			using (var editor = new Editor())
 			{
-				editor.Click("createButton_Click_1");
+				editor.Click("createButton_Click");
 				Assert.Equal("New Emitter", editor.Control<ListView>("emitterList").Items[0].Text);
 				Assert.Equal(1, Native.GetEmitterCount(editor.Data));
 				Assert.Single(editor.Effect.Emitters);
@@ -50,7 +50,7 @@ namespace PSEditor.Tests
 		{
 			using (var editor = new Editor())
 			{
-				editor.Click("createButton_Click_1");
+				editor.Click("createButton_Click");
 				var emitter = editor.Emitter(0);
 				Native.SetEmitterInt(emitter, 0, 4);
 				Native.SetEmitterInt(emitter, 1, 24);
@@ -69,7 +69,7 @@ namespace PSEditor.Tests
 				Assert.Equal(3.5m, editor.Control<NumericUpDown>("particleLifeSpanUpDown").Value);
 				Assert.Equal(90m, editor.Control<NumericUpDown>("initialYRotUpDown").Value);
 				Assert.True(editor.Control<CheckBox>("lightEnabledCheckBox").Checked);
-				Assert.True(editor.Control<CheckBox>("checkBox1").Checked);
+				Assert.True(editor.Control<CheckBox>("implodeBox").Checked);
 				Assert.False(editor.Control<CheckBox>("emitLocallyBox").Checked);
 				Assert.Equal("smoke.dds", editor.Control<Label>("textureLabel").Text);
 				list.Items[0].Selected = false;
@@ -174,7 +174,7 @@ namespace PSEditor.Tests
 			using (var editor = new Editor())
 			{
 				editor.CreateAndSelect();
-				var flags = new[] { "emitLocallyBox", "motionOrientBox", "checkBox1", "randomOrientationBox", "flattenMotionBox", "lightEnabledCheckBox", "lightShadowsCheckBox", "offDuringDayCheckbox", null, "orientVerticallyBox", "lightSimpleCheckBox", null, "lightImportantCheckbox" };
+				var flags = new[] { "emitLocallyBox", "motionOrientBox", "implodeBox", "randomOrientationBox", "flattenMotionBox", "lightEnabledCheckBox", "lightShadowsCheckBox", "offDuringDayCheckbox", null, "orientVerticallyBox", "lightSimpleCheckBox", null, "lightImportantCheckbox" };
 				for (var flag = 1; flag <= flags.Length; flag++)
 				{
 					if (flags[flag - 1] != null)
@@ -195,8 +195,8 @@ namespace PSEditor.Tests
 		{
 			using (var editor = new Editor())
 			{
-				editor.Click("createButton_Click_1");
-				editor.Click("createButton_Click_1");
+				editor.Click("createButton_Click");
+				editor.Click("createButton_Click");
 				editor.Control<CheckBox>("debugLinesBox").Checked = false;
 				var saved = editor.SaveTo("fx.txt");
 				Assert.Equal(2, saved.Split(new[] { "debuglines 0" }, StringSplitOptions.None).Length - 1);
@@ -271,7 +271,7 @@ namespace PSEditor.Tests
 		{
 			using (var editor = new Editor())
 			{
-				editor.Click("createButton_Click_1");
+				editor.Click("createButton_Click");
 				editor.Tick(3.0);
 				Assert.InRange(editor.NumParticles, 29, 30);
 				editor.Control<CheckBox>("pauseCheckBox").Checked = true;
@@ -333,7 +333,7 @@ namespace PSEditor.Tests
 				Assert.True(editor.Backend->entity == null);
 				Native.SetBackgroundColor(editor.Backend, Color.Navy);
 				Assert.Equal(Color.Navy.ToArgb(), editor.Backend->backgroundColor);
-				editor.Click("menuItem4_Click");
+				editor.Click("reloadResourcesItem_Click");
 			}
 		}
 
