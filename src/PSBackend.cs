@@ -111,12 +111,12 @@ public static unsafe partial class Native
 		backend->lastFrame = Stopwatch.GetTimestamp();
 	}
 
-	public static void SetPaused(PSBackend* backend, [MarshalAs(UnmanagedType.U1)] bool paused)
+	public static void SetPaused(PSBackend* backend, bool paused)
 	{
 		backend->paused = paused;
 	}
 
-	public static void SetSimulateFlight(PSBackend* backend, [MarshalAs(UnmanagedType.U1)] bool simulateFlight)
+	public static void SetSimulateFlight(PSBackend* backend, bool simulateFlight)
 	{
 		backend->simulateFlight = simulateFlight;
 		if (!simulateFlight)

@@ -231,12 +231,12 @@ public static unsafe partial class Native
 		return State<EmitterState>(emitter).Floats[slot];
 	}
 
-	public static void SetEmitterFlag(EmitterData* emitter, int flag, [MarshalAs(UnmanagedType.U1)] bool value)
+	public static void SetEmitterFlag(EmitterData* emitter, int flag, bool value)
 	{
 		State<EmitterState>(emitter).Flags[flag] = value;
 	}
 
-	public static void SetEmitterOption(EffectData* effectData, int index, int flag, [MarshalAs(UnmanagedType.U1)] bool value)
+	public static void SetEmitterOption(EffectData* effectData, int index, int flag, bool value)
 	{
 		SetEmitterFlag(GetEmitterData(effectData, index), flag, value);
 	}
@@ -246,7 +246,7 @@ public static unsafe partial class Native
 		return State<EmitterState>(emitter).Flags[flag];
 	}
 
-	public static void SetEmitterLooping(EffectData* effectData, int index, [MarshalAs(UnmanagedType.U1)] bool value)
+	public static void SetEmitterLooping(EffectData* effectData, int index, bool value)
 	{
 		State<EmitterState>(GetEmitterData(effectData, index)).Looping = value;
 	}
@@ -256,7 +256,7 @@ public static unsafe partial class Native
 		return State<EmitterState>(emitter).Looping;
 	}
 
-	public static void SetRenderEnabled(EmitterData* emitter, [MarshalAs(UnmanagedType.U1)] bool value)
+	public static void SetRenderEnabled(EmitterData* emitter, bool value)
 	{
 		State<EmitterState>(emitter).Render = value;
 	}
@@ -266,7 +266,7 @@ public static unsafe partial class Native
 		return State<EmitterState>(emitter).Render;
 	}
 
-	public static void SetDebugLines(EmitterData* emitter, [MarshalAs(UnmanagedType.U1)] bool value)
+	public static void SetDebugLines(EmitterData* emitter, bool value)
 	{
 		State<EmitterState>(emitter).DebugLines = value;
 	}
