@@ -10,11 +10,10 @@ namespace PSEditor
 	{
 		public unsafe void Save()
 		{
-			var file = currentFile;
 			// currentFile is read as a native string laid out as a character buffer at offset 0, a
 			// length at offset 16 and a capacity at offset 20. A length of zero means no file has
 			// been chosen yet, so the user is asked for a path instead.
-			if (*(uint*)((byte*)file + 16) < 1U)
+			if (*(uint*)((byte*)currentFile + 16) < 1U)
 			{
 				SaveAs();
 			}
@@ -24,13 +23,13 @@ namespace PSEditor
 				// A capacity of 16 or more means the characters live on the heap and offset 0
 				// holds a pointer to them. Below that, the characters sit inline at offset 0, so
 				// the object's own address is the path.
-				if (*(uint*)((byte*)file + 20) >= 16U)
+				if (*(uint*)((byte*)currentFile + 20) >= 16U)
 				{
-					path = *(sbyte**)file;
+					path = *(sbyte**)currentFile;
 				}
 				else
 				{
-					path = (sbyte*)file;
+					path = (sbyte*)currentFile;
 				}
 				// Saving goes through sourceFileSystem, not fileSystem or databaseFileSystem.
 				Native.SaveEffect(effectData, path, sourceFileSystem);
@@ -1295,8 +1294,7 @@ namespace PSEditor
 			Native.AddEmitter(effect, emitter);
 			// The clone's list text is the selected row's text with "New " in front, so cloning
 			// "Smoke" gives "New Smoke". The native emitter name is not changed here.
-			var text = "New " + selectedEmitterItem.Text;
-			emitterList.Items.Add(text);
+			emitterList.Items.Add("New " + selectedEmitterItem.Text);
 			// The effect is restarted and then reloaded from effectData, so the preview picks up
 			// the copied settings.
 			Native.RestartEffect(effect);
@@ -1341,12 +1339,11 @@ namespace PSEditor
 
 		private unsafe void deleteEmittorButton_Click(object sender, EventArgs e)
 		{
-			var listViewItem = selectedEmitterItem;
-			if (listViewItem != null)
+			if (selectedEmitterItem != null)
 			{
 				// The curve windows bound to this emitter are closed first, since its curves are
 				// freed with it.
-				var emitter = Native.GetEmitterData(effectData, listViewItem.Index);
+				var emitter = Native.GetEmitterData(effectData, selectedEmitterItem.Index);
 				for (var curveForm = cFormList; curveForm != null; curveForm = curveForm.next)
 				{
 					foreach (GAME.EmitterAttr attr in Enum.GetValues(typeof(GAME.EmitterAttr)))
@@ -1360,7 +1357,7 @@ namespace PSEditor
 				// The data entry and the live emitter are removed at the same index, followed by
 				// the list row. The list row goes last, because removing it first would change
 				// selectedEmitterItem.Index before the two native calls read it.
-				Native.RemoveEmitterData(effectData, listViewItem.Index);
+				Native.RemoveEmitterData(effectData, selectedEmitterItem.Index);
 				Native.RemoveEmitter(effect, selectedEmitterItem.Index);
 				emitterList.Items.RemoveAt(selectedEmitterItem.Index);
 			}
@@ -1404,8 +1401,7 @@ namespace PSEditor
 		private unsafe void FPSUpDown_ValueChanged(object sender, EventArgs e)
 		{
 			// The cast to int drops the fraction the control allows, so 10.9 is stored as 10.
-			var value = (int)FPSUpDown.Value;
-			Native.SetEmitterInt(Native.GetEmitterData(effectData, selectedEmitterItem.Index), 1, value);
+			Native.SetEmitterInt(Native.GetEmitterData(effectData, selectedEmitterItem.Index), 1, (int)FPSUpDown.Value);
 		}
 
 		private unsafe void particleLifeSpanUpDown_ValueChanged(object sender, EventArgs e)
@@ -1544,24 +1540,21 @@ namespace PSEditor
 
 		private unsafe void initialZRotUpDown_ValueChanged(object sender, EventArgs e)
 		{
-			var value = initialZRotUpDown.Value;
 			// The initial rotations are stored in float slots 1, 2 and 3 for X, Y and Z. The
 			// up-down range is 0 to 360, and the effect is reloaded afterwards to show the change.
-			Native.SetEmitterFloat(Native.GetEmitterData(effectData, selectedEmitterItem.Index), 3, (float)value);
+			Native.SetEmitterFloat(Native.GetEmitterData(effectData, selectedEmitterItem.Index), 3, (float)initialZRotUpDown.Value);
 			Native.ReloadEffect(effect, effectData);
 		}
 
 		private unsafe void initialYRotUpDown_ValueChanged(object sender, EventArgs e)
 		{
-			var value = initialYRotUpDown.Value;
-			Native.SetEmitterFloat(Native.GetEmitterData(effectData, selectedEmitterItem.Index), 2, (float)value);
+			Native.SetEmitterFloat(Native.GetEmitterData(effectData, selectedEmitterItem.Index), 2, (float)initialYRotUpDown.Value);
 			Native.ReloadEffect(effect, effectData);
 		}
 
 		private unsafe void initialXRotUpDown_ValueChanged(object sender, EventArgs e)
 		{
-			var value = initialXRotUpDown.Value;
-			Native.SetEmitterFloat(Native.GetEmitterData(effectData, selectedEmitterItem.Index), 1, (float)value);
+			Native.SetEmitterFloat(Native.GetEmitterData(effectData, selectedEmitterItem.Index), 1, (float)initialXRotUpDown.Value);
 			Native.ReloadEffect(effect, effectData);
 		}
 
