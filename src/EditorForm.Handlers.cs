@@ -18,7 +18,7 @@ namespace PSEditor
 			effect = Native.CreateEffect(effectData);
 			backend = Native.CreateBackend(effect);
 			Native.ResizeViewport(backend, renderBox.Width, renderBox.Height);
-			currentFile = std.NativeString.Construct(Native.@new(24U));
+			currentFile = std.NativeString.Construct(Native.@new((uint)sizeof(std.NativeString)));
 			// No emitter is selected yet.
 			DisableButtons(true);
 			renderTimer.Start();

@@ -60,7 +60,7 @@ namespace std
 			{
 				Native.delete(text->heap, text->capacity + 1U);
 			}
-			Native.delete(text, 24U);
+			Native.delete(text, (uint)sizeof(NativeString));
 		}
 	}
 }
