@@ -4,7 +4,7 @@ using Attr = GAME.EmitterAttr;
 
 namespace PSEditor.Tests
 {
-	public unsafe class RuleTests
+	public unsafe class CurveAndCameraTests
 	{
 		[Fact]
 		public void CurveWindowKeepsTheEndsAndTheOrderOfPoints()

@@ -7,7 +7,7 @@ using Attr = GAME.EmitterAttr;
 
 namespace PSEditor.Tests
 {
-	public unsafe class JobTests
+	public unsafe class EditorTests
 	{
 		[Fact]
 		public void StartShowsTheEditorInTheMainWindowWithNoEmitter()
